@@ -100,7 +100,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
         // The e-mail is taken from the client, not from the create input, so an invalid one is
         // refused as a rejected destination rather than as bad input.
         var email = context.Client.Email;
-        if (!CyberPanelEmails.IsValid(value: email))
+        if (!CyberPanelEmails.IsValid(email: email))
         {
             Logger.LogWarning(
                 "CyberPanel create for service {ServiceId} was refused before any request: no usable e-mail address.",
@@ -145,7 +145,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
     {
         // A service with no readable reference has nothing this connector could remove, so
         // termination reports it as already done while the other actions report not found.
-        var reference = CyberPanelAccountRef.TryParse(value: context.Service.ProvisioningRef);
+        var reference = CyberPanelAccountRef.TryParse(text: context.Service.ProvisioningRef);
         if (reference is null)
         {
             return PanelActionResult.AlreadyDone();
@@ -168,7 +168,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
     public async Task<PanelActionResult> ChangePackageAsync(PanelChangePackageContext context, CancellationToken ct)
     {
         // Unlike termination, a missing reference here means the account cannot be found.
-        var reference = CyberPanelAccountRef.TryParse(value: context.Service.ProvisioningRef);
+        var reference = CyberPanelAccountRef.TryParse(text: context.Service.ProvisioningRef);
         if (reference is null)
         {
             return PanelActionResult.NotFound();
@@ -198,7 +198,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
     /// <inheritdoc />
     public async Task<PanelActionResult> ChangePasswordAsync(PanelChangePasswordContext context, CancellationToken ct)
     {
-        var reference = CyberPanelAccountRef.TryParse(value: context.Service.ProvisioningRef);
+        var reference = CyberPanelAccountRef.TryParse(text: context.Service.ProvisioningRef);
         if (reference is null)
         {
             return PanelActionResult.NotFound();
@@ -236,7 +236,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
         PanelAccountContext context,
         CancellationToken ct)
     {
-        var reference = CyberPanelAccountRef.TryParse(value: context.Service.ProvisioningRef);
+        var reference = CyberPanelAccountRef.TryParse(text: context.Service.ProvisioningRef);
         if (reference is null)
         {
             return ValueResult<PanelLoginDetails, PanelRefusalReason>.NotFound();
@@ -319,9 +319,9 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
         return endpoint is null
             ? null
             : new CyberPanelApiClient(
-                client: _transport.CreateClient(server: server),
+                http: _transport.CreateClient(server: server),
                 endpoint: endpoint,
-                http: new global::Hostpanel.Sdk.Plugins.Http.PluginHttp(timeProvider: _timeProvider),
+                pluginHttp: new global::Hostpanel.Sdk.Plugins.Http.PluginHttp(timeProvider: _timeProvider),
                 logger: Logger);
     }
 
@@ -332,7 +332,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
     private async Task<PanelActionResult> SetSuspendedAsync(PanelServerConnection server, PanelService service,
         bool suspended, CancellationToken ct)
     {
-        var reference = CyberPanelAccountRef.TryParse(value: service.ProvisioningRef);
+        var reference = CyberPanelAccountRef.TryParse(text: service.ProvisioningRef);
         if (reference is null)
         {
             return PanelActionResult.NotFound();

@@ -1,4 +1,5 @@
 using Hostpanel.Sdk.Plugins.Enums;
+using Renrelia.Hostpanel.Plugins.CyberPanel.Domain.Enums;
 
 namespace Renrelia.Hostpanel.Plugins.CyberPanel.Domain;
 

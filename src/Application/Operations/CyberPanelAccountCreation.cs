@@ -34,7 +34,7 @@ internal sealed class CyberPanelAccountCreation
 
         // The checks run in this order, so when several inputs fail only the first reason is
         // reported.
-        if (!CyberPanelUsernames.IsValid(value: context.Username))
+        if (!CyberPanelUsernames.IsValid(username: context.Username))
         {
             return PanelRefusalReason.InvalidUsername;
         }
@@ -44,7 +44,7 @@ internal sealed class CyberPanelAccountCreation
             return PanelRefusalReason.WeakPassword;
         }
 
-        if (!CyberPanelDomains.IsValid(value: context.DomainName))
+        if (!CyberPanelDomains.IsValid(domain: context.DomainName))
         {
             return PanelRefusalReason.InvalidDomain;
         }
@@ -64,7 +64,7 @@ internal sealed class CyberPanelAccountCreation
     {
         // The same reference is used for the lookup, the read-back and every result, so a repeated
         // create finds the account it made before.
-        var reference = new CyberPanelAccountRef(username: context.Username, domain: context.DomainName);
+        var reference = new CyberPanelAccountRef(Username: context.Username, Domain: context.DomainName);
 
         var existing = await CyberPanelAccountReader.ReadAsync(api: api, reference: reference, ct: ct);
         if (existing.Outcome == CyberPanelOutcome.Refused)
@@ -120,11 +120,11 @@ internal sealed class CyberPanelAccountCreation
         }
 
         var site = new CyberPanelNewSite(
-            username: context.Username,
-            password: context.Password,
-            email: email,
-            domain: context.DomainName,
-            package: context.Package.Name);
+            Username: context.Username,
+            Password: context.Password,
+            Email: email,
+            Domain: context.DomainName,
+            PackageName: context.Package.Name);
 
         var created = await api.CreateWebsiteAsync(site: site, ct: ct);
 
