@@ -76,6 +76,28 @@ public sealed class CyberPanelStandIn
         return answer.Reply;
     }
 
+    /// <summary>
+    /// The website kept at the domain, or null where there is none.
+    /// </summary>
+    public Website? FindWebsite(string domain)
+    {
+        lock (_lock)
+        {
+            return _websites.GetValueOrDefault(domain);
+        }
+    }
+
+    /// <summary>
+    /// The user kept under the name, or null where there is none.
+    /// </summary>
+    public User? FindUser(string username)
+    {
+        lock (_lock)
+        {
+            return _users.GetValueOrDefault(username);
+        }
+    }
+
     private (JsonNode Reply, string Said) Run(string command, string status, Func<string, string> field)
     {
         switch (command)
@@ -181,7 +203,7 @@ public sealed class CyberPanelStandIn
     private static (JsonNode Reply, string Said) Refuse(string status, string message)
         => (new JsonObject { [status] = 0, ["error_message"] = message }, $"refused ({message})");
 
-    private sealed record User(string Email, string Password, bool IsAdministrator);
+    public sealed record User(string Email, string Password, bool IsAdministrator);
 
-    private sealed record Website(string Package, string Owner, bool Suspended);
+    public sealed record Website(string Package, string Owner, bool Suspended);
 }
