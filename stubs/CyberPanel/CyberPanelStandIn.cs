@@ -11,8 +11,8 @@ namespace CyberPanel.StandIn;
 /// </summary>
 public sealed class CyberPanelStandIn
 {
-    public const string Version = "2.4";
-    public const string Build = "1";
+    private const string Version = "2.4";
+    private const string Build = "1";
 
     private const string NotAuthorized = "Could not authorize access to API";
     private const string UserMissing = "User does not exists.";
