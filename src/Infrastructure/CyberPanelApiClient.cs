@@ -37,7 +37,7 @@ internal sealed class CyberPanelApiClient(
             ?? throw new CyberPanelApiException(
                    call.Command, CyberPanelFailureKind.MalformedAnswer, reply.HttpStatus,
                    "the answer is not the connection test's");
-        if (result != 1)
+        if (result != CyberPanelFields.Done)
             throw CyberPanelApiException.CredentialsRejected(call.Command, reply.HttpStatus);
     }
 
@@ -49,7 +49,7 @@ internal sealed class CyberPanelApiClient(
         var reply = await _channel.SendAsync(call, ct).ConfigureAwait(false);
         // Any status other than 1 yields a null version, unless the error message reads as a
         // credential rejection, which throws.
-        if (reply.Number(call.StatusField) != 1)
+        if (reply.Number(call.StatusField) != CyberPanelFields.Done)
         {
             ThrowIfCredentialsRejected(call, reply);
 
@@ -104,7 +104,7 @@ internal sealed class CyberPanelApiClient(
         var call = new CyberPanelCall(
             "getUserInfo", "status", [Pair("username", username)], [username]);
         var reply = await _channel.SendAsync(call, ct).ConfigureAwait(false);
-        if (reply.Number("status") == 1)
+        if (reply.Number("status") == CyberPanelFields.Done)
         {
             // A user reported with status 1 must also carry adminStatus. Only the value 1 marks an
             // administrator.
@@ -185,12 +185,12 @@ internal sealed class CyberPanelApiClient(
     {
         var reply = await _channel.SendAsync(call, ct).ConfigureAwait(false);
         var success = reply.Number(call.StatusField);
-        if (success == 1)
+        if (success == CyberPanelFields.Done)
             return CyberPanelResult<CyberPanelReplyWire>.Ok(reply);
 
         // Status 2 counts as Running only when the call declares it. Otherwise it reaches Reject,
         // which throws StillRunning.
-        if (call.ReportsRunningJob && success == 2)
+        if (call.ReportsRunningJob && success == CyberPanelFields.Pending)
             return CyberPanelResult<CyberPanelReplyWire>.Run();
 
         return CyberPanelResult<CyberPanelReplyWire>.Refuse(Reject(call, reply));
@@ -203,7 +203,7 @@ internal sealed class CyberPanelApiClient(
     private PanelRefusalReason Reject(CyberPanelCall call, CyberPanelReplyWire reply)
     {
         ThrowIfCredentialsRejected(call, reply);
-        if (reply.Number(call.StatusField) == 2)
+        if (reply.Number(call.StatusField) == CyberPanelFields.Pending)
             throw new CyberPanelApiException(
                 call.Command, CyberPanelFailureKind.StillRunning, reply.HttpStatus,
                 "the panel is still working on the command");
