@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Hostpanel.Sdk.Base;
 using Hostpanel.Sdk.Plugins.Enums;
+using Hostpanel.Sdk.Plugins.Http;
 using Hostpanel.Sdk.Plugins.Provisioning;
 using Hostpanel.Sdk.Plugins.Results;
 using Renrelia.Hostpanel.Plugins.CyberPanel.Application.Operations;
@@ -321,7 +322,7 @@ public sealed class CyberPanelProvisioningProvider : ProvisioningProviderBase, I
             : new CyberPanelApiClient(
                 http: _transport.CreateClient(server: server),
                 endpoint: endpoint,
-                pluginHttp: new global::Hostpanel.Sdk.Plugins.Http.PluginHttp(timeProvider: _timeProvider),
+                pluginHttp: new PluginHttp(timeProvider: _timeProvider),
                 logger: Logger);
     }
 
