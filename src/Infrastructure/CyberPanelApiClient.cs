@@ -70,7 +70,7 @@ internal sealed class CyberPanelApiClient(
         if (result.Outcome == CyberPanelOutcome.Refused)
             return CyberPanelResult<IReadOnlyList<CyberPanelWebsite>>.Refuse(result.Refusal);
 
-        var reply = result.Value!;
+        var reply = result.Value;
         var status = reply.HttpStatus;
         var data = reply.Field("data") ?? throw Malformed(call, status, "the answer holds no website list");
         var websites = new List<CyberPanelWebsite>();
